@@ -504,7 +504,10 @@ namespace DVDBrowser
 
 			//generate the backdrop
 
-			_ListGenresInt.ScanBackdrop(BackdropFolder, this);
+			if (BackdropFolder != "")
+			{
+				_ListGenresInt.ScanBackdrop(BackdropFolder, this);
+			}
 			
 			
             // Cache path, e.g. C:\Temp\DVDBrowserData.dat once ".dat" is added by the read and

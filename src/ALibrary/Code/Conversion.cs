@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace ALibrary.Code
 {
-    class Conversion
+    public class Conversion
     {
         /// <summary>
         /// Digit alphabet. Base 36 uses only the first 36 characters (digits, then lower-case

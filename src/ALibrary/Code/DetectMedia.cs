@@ -7,7 +7,7 @@ namespace ALibrary.Code
     /// Classifies a path by its extension alone. The extension is upper-cased first, so ".jpg" and
     /// ".JPG" match the same entry.
     /// </summary>
-    class DetectMedia
+    public class DetectMedia
     {
         /// <summary>
         /// ".ASX" is in both this list and the playlist list, so a playlist also counts as a media
