@@ -134,7 +134,7 @@ namespace DVDBrowser.Tests
             {
                 string alienFolder = library.AddTitle("alien", "2", "Alien", "Drama",
                     "<studio>Fox</studio><director>Ridley Scott</director><language>English</language>" +
-                    "<leadPerformer>Sigourney Weaver, Tom Skerritt</leadPerformer>");
+                    "<leadPerformer>Sigourney Weaver, Tom Skerritt</leadPerformer><releaseDate>1979 01 01</releaseDate><duration>117</duration>");
                 File.WriteAllText(Path.Combine(alienFolder, "backdrop.jpg"), "");
                 library.AddTitle("matrix", "1", "The Matrix", "Drama");
                 string backdrops = Backdrops(library, "DRAMA.jpg");
@@ -149,6 +149,8 @@ namespace DVDBrowser.Tests
                 Assert.Equal("resx://DVDBrowser/DVDBrowser.Resources/DVD", HistoryOrientedPageSession.Page);
                 Assert.Same(alien, HistoryOrientedPageSession.Properties["Movie"]);
                 Assert.False(applic.MovieIsNew);
+                Assert.Equal("1979", alien.ReleaseDate);
+                Assert.Equal("117 min", alien.Duration);
                 Assert.EndsWith("backdrop.jpg", alien.ImgBackdrop.Source);
                 Assert.Equal("Studio : Fox\rDirector : Ridley Scott\r\nLanguage : English\r\nCast + Crew : \r------------- \r" +
                     "Sigourney Weaver\rTom Skerritt\r\r\n " + alien.folder + "\r\n ", alien.GetCastCrew());
@@ -184,7 +186,7 @@ namespace DVDBrowser.Tests
                 Picture(folder, "cover.png", 20);
                 Picture(folder, "still.png", 800);
                 Picture(folder, "\\artwork\\art.png", 20);
-                Picture(folder, "backdrop.png", 20);
+                Picture(folder, "backdrop_40.png", 20);
                 Applic applic = library.Launch();
                 Movie alien = Library.GenreNamed(applic, "ALL").ListMovies[0];
 
@@ -195,10 +197,11 @@ namespace DVDBrowser.Tests
                 Assert.Equal(4, browse.ListImages.Count);
                 Assert.Equal("cover.png", browse.ListImages[0]);
                 Assert.Contains("\\artwork\\art.png", browse.ListImages);
-                Assert.Equal("backdrop.png", browse.ListImages[3]);
+                Assert.Equal("backdrop_40.png", browse.ListImages[3]);
+                Assert.Equal(0.4F, alien.BackdropAlpha);
                 Assert.Equal("file://" + folder + "\\cover.png", browse.Img.Source);
                 browse.Previous();
-                Assert.Equal("file://" + folder + "\\backdrop.png", browse.Img.Source);
+                Assert.Equal("file://" + folder + "\\backdrop_40.png", browse.Img.Source);
                 browse.Next();
                 Assert.Equal(0, browse.ListImagesIndex);
 
