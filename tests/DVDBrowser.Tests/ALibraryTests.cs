@@ -17,10 +17,18 @@ namespace DVDBrowser.Tests
         [Fact]
         public void GetFileSizeText_UsesTheLargestWholeUnit()
         {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            Assert.Equal("0.5 KB", Conversion.GetFileSizeText(512));
-            Assert.Equal("1.5 MB", Conversion.GetFileSizeText(1572864));
-            Assert.Equal("3.0 GB", Conversion.GetFileSizeText(3L * 1024 * 1024 * 1024));
+            try
+            {
+                Assert.Equal("0.5 KB", Conversion.GetFileSizeText(512));
+                Assert.Equal("1.5 MB", Conversion.GetFileSizeText(1572864));
+                Assert.Equal("3.0 GB", Conversion.GetFileSizeText(3L * 1024 * 1024 * 1024));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

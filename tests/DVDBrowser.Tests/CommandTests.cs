@@ -121,7 +121,7 @@ namespace DVDBrowser.Tests
                 Assert.Equal(info + "\\", Setting("FolderInfoLibrary"));
                 applic.Refresh();
                 Start.WaitWhileBusy(applic);
-                Assert.Equal(new[] { "ALL (1)", "Horror (1)" }, applic.ListGenre.Cast<Genre>().Select(g => g.GetDVDCount()));
+                Assert.Equal(new[] { "ALL (1)", "Horror (1)" }, Library.Counts(applic));
 
                 applic.SaveSettings("", Path.Combine(library.Root, "none.txt"), "");
                 Assert.StartsWith("Cannot read file for library " + Path.Combine(library.Root, "none.txt"), applic.SettingsResult);

@@ -22,7 +22,7 @@ namespace DVDBrowser.Tests
                 Assert.Equal("resx://DVDBrowser/DVDBrowser.Resources/Menu", HistoryOrientedPageSession.Page);
                 Assert.Same(applic, HistoryOrientedPageSession.Properties["Applic"]);
                 Genre[] genres = applic.ListGenre.Cast<Genre>().ToArray();
-                Assert.Equal(new[] { "ALL (3)", "Action (2)", "Horror (2)" }, genres.Select(g => g.GetDVDCount()));
+                Assert.Equal(new[] { "ALL (3)", "Action (2)", "Horror (2)" }, Library.Counts(applic));
                 Assert.Equal(new[] { "Alien", "The Matrix", "A Quiet Place" }, genres[0].ListMovies.Select(m => m.Title));
                 Assert.Equal(new[] { "Alien", "The Matrix" }, genres[1].ListMovies.Select(m => m.Title));
                 Assert.Equal(new[] { "Alien", "A Quiet Place" }, genres[2].ListMovies.Select(m => m.Title));

@@ -65,6 +65,11 @@ namespace DVDBrowser.Tests
             return applic.ListGenre.Cast<Genre>().Single(g => g.GenreName == name);
         }
 
+        public static string[] Counts(Applic applic)
+        {
+            return applic.ListGenre.Cast<Genre>().Select(g => g.GetDVDCount()).ToArray();
+        }
+
         public static string[] Titles(Applic applic)
         {
             return applic.ListResult.Cast<Movie>().Select(m => m.Title).ToArray();

@@ -11,11 +11,6 @@ namespace DVDBrowser.Tests
 {
     public class LibraryTests
     {
-        static string[] Counts(Applic applic)
-        {
-            return applic.ListGenre.Cast<Genre>().Select(g => g.GetDVDCount()).ToArray();
-        }
-
         [Fact]
         public void Cache_ALaterLaunchReadsItInsteadOfScanning()
         {
@@ -25,7 +20,7 @@ namespace DVDBrowser.Tests
                 library.Launch();
                 library.AddTitle("matrix", "1", "The Matrix", "Action");
 
-                Assert.Equal(new[] { "ALL (1)", "Horror (1)" }, Counts(library.Launch()));
+                Assert.Equal(new[] { "ALL (1)", "Horror (1)" }, Library.Counts(library.Launch()));
             }
         }
 
@@ -49,7 +44,7 @@ namespace DVDBrowser.Tests
                     using (Stream stream = File.Create(library.Cache)) new BinaryFormatter().Serialize(stream, old);
                 }
 
-                Assert.Equal(new[] { "ALL (1)", "Horror (1)" }, Counts(library.Launch()));
+                Assert.Equal(new[] { "ALL (1)", "Horror (1)" }, Library.Counts(library.Launch()));
                 using (Stream stream = File.OpenRead(library.Cache))
                 {
                     Assert.Equal("1.3.0", ((ObjectToSerialize)new BinaryFormatter().Deserialize(stream)).Version);
@@ -72,7 +67,7 @@ namespace DVDBrowser.Tests
                 Start.WaitWhileBusy(applic);
 
                 Assert.True(busy[0]);
-                Assert.Equal(new[] { "ALL (2)", "Action (1)", "Horror (1)" }, Counts(applic));
+                Assert.Equal(new[] { "ALL (2)", "Action (1)", "Horror (1)" }, Library.Counts(applic));
             }
         }
 
@@ -115,7 +110,10 @@ namespace DVDBrowser.Tests
                 library.AddTitle("alien", "2", "Alien", "Drama");
                 library.AddTitle("qp", "3", "A Quiet Place", "Horror");
                 Applic applic = library.Launch();
-                Genre drama = Library.GenreNamed(applic, "Drama");
+                Genre drama = Library.GenreNamed(applic, "Drama"), all = Library.GenreNamed(applic, "ALL");
+                applic.DisplayListMovie(all, all.GenreName);
+                Start.WaitWhileBusy(applic);
+                Assert.True(drama.PictureAssigned);
 
                 applic.DisplayListMovie(drama, drama.GenreName);
                 Start.WaitWhileBusy(applic);
@@ -258,7 +256,7 @@ namespace DVDBrowser.Tests
 
                 Applic applic = Start.Start(library.Host, broken, library.Movies);
 
-                Assert.Equal(new[] { "ALL (1)", "Drama (1)" }, Counts(applic));
+                Assert.Equal(new[] { "ALL (1)", "Drama (1)" }, Library.Counts(applic));
                 string dialog = Assert.Single(library.Host.MediaCenterEnvironment.Calls);
                 Assert.StartsWith("Dialog [BDLError :6] ADError @ " + broken, dialog);
                 Assert.StartsWith("ADError @ " + broken, File.ReadAllText(Path.Combine(library.Temp, "DVDBrowser", "DADError.txt")));
@@ -275,7 +273,7 @@ namespace DVDBrowser.Tests
                 library.AddTitle("alien", "2", "Alien", "Drama");
 
                 Applic applic = library.Launch();
-                Assert.Equal(new[] { "ALL (1)", "Drama (1)" }, Counts(applic));
+                Assert.Equal(new[] { "ALL (1)", "Drama (1)" }, Library.Counts(applic));
                 string log = File.ReadAllText(Path.Combine(library.Temp, "DVDBrowser", "DADError.txt"));
                 Assert.Contains("CurFile=" + Path.Combine(lost, "movie.dvdid.xml"), log);
                 Assert.Contains("invalid dvdid", log);

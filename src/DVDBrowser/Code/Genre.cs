@@ -258,7 +258,7 @@ namespace DVDBrowser.Code
 
         public void SetPictureAssigned(bool avalue)
         {
-            foreach (Genre aGenre in this.Genre)
+            foreach (Genre aGenre in this)
             {                
                 aGenre.PictureAssigned = avalue;
             }
