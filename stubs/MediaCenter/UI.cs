@@ -1,5 +1,5 @@
 // Stand-in for Windows Media Center's UI framework: its renderer cannot be had here.
-// Nothing is drawn. GoToPage loads the page's markup and keeps the page shown and its properties
+// Nothing is drawn. GoToPage loads the page's markup as XML and keeps the page shown and its properties
 // (static, as one host shows one page at a time); images keep their address only; worker
 // threads run for real.
 using System;
@@ -28,7 +28,6 @@ namespace Microsoft.MediaCenter.UI
     public class HistoryOrientedPageSession
     {
         public static string Page { get; private set; }
-        public static XmlDocument Markup { get; private set; }
         public static IDictionary<string, object> Properties { get; private set; }
 
         /// <summary>
@@ -43,9 +42,7 @@ namespace Microsoft.MediaCenter.UI
             {
                 throw new MissingManifestResourceException("No page at " + source);
             }
-            XmlDocument document = new XmlDocument();
-            document.Load(new MemoryStream(markup));
-            Markup = document;
+            new XmlDocument().Load(new MemoryStream(markup));
             Properties = uiProperties;
             Page = source;
         }
