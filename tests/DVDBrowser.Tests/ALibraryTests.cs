@@ -65,6 +65,18 @@ namespace DVDBrowser.Tests
             FileUtil.SaveStringToFile("second", file);
 
             Assert.Equal("second\n", File.ReadAllText(file).Replace("\r\n", "\n"));
+
+            string workingFolder = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                FileUtil.SaveStringToFile("plain name", "b.txt");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(workingFolder);
+            }
+            Assert.True(File.Exists(Path.Combine(folder, "b.txt")));
             Directory.Delete(folder, true);
         }
     }

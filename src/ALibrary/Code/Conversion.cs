@@ -62,7 +62,7 @@ namespace ALibrary.Code
         {           
             // Reversed so that the last character is weighted 36^0. For example, "1z" is 1*36 + 35
             // = 71.
-            inputString = Reverse(inputString.ToLower());
+            inputString = Reverse(inputString.ToLowerInvariant());
             long decodedInt = 0;
             int i = 0;
             foreach (char c in inputString)

@@ -10,7 +10,7 @@ namespace ALibrary.Code
         /// </summary>
         public static void SaveStringToFile(string AString, string aFileName)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(aFileName));            
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(aFileName)));            
             if (File.Exists(aFileName))
             {
                 File.Delete(aFileName);
