@@ -248,6 +248,7 @@ namespace DVDBrowser
 		
         public bool SerializeData(string filename)
         {
+            Stream stream = null;
             try
             {
                 
@@ -261,7 +262,7 @@ namespace DVDBrowser
                 
 
 
-                Stream stream = File.Create(filename + ".dat");
+                stream = File.Create(filename + ".dat");
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
                 binaryFormatter.Serialize(stream, ser);
@@ -274,6 +275,10 @@ namespace DVDBrowser
             {
 
                 MediaCenterEnvironment.Dialog(e.Message, "Error " + trac, new object[] { DialogButtons.Ok }, 0, true, null, dialogResult => { });
+                if (stream != null)
+                {
+                    stream.Close();
+                }
 
                 // A partly written cache is removed so the next start rebuilds instead of trying
                 // to read it.
@@ -293,9 +298,10 @@ namespace DVDBrowser
                 return false;
             }
 
+            Stream stream = null;
             try
             {
-                Stream stream = File.Open(filename + ".dat", FileMode.Open);
+                stream = File.Open(filename + ".dat", FileMode.Open);
 
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                 ser = (ObjectToSerialize)binaryFormatter.Deserialize(stream);
@@ -316,7 +322,10 @@ namespace DVDBrowser
             }
             catch (System.Exception )
             {
-
+                if (stream != null)
+                {
+                    stream.Close();
+                }
                 return false;
             }
 
@@ -442,7 +451,8 @@ namespace DVDBrowser
 				if (FileLibrary != "" && System.IO.File.Exists(FileLibrary))
 				{
 					string va;
-					System.IO.StreamReader read = new System.IO.StreamReader(FileLibrary);
+					using (System.IO.StreamReader read = new System.IO.StreamReader(FileLibrary))
+					{
 					while ((va = read.ReadLine()) != null)
 					{
 						iEtape=9;
@@ -455,6 +465,7 @@ namespace DVDBrowser
 						iIndex++;
 					}
 					read.Close();
+					}
 				}
 				iEtape=11;
 				TitleProcess="Refreshing Library...Sorting";
@@ -582,7 +593,7 @@ namespace DVDBrowser
 			// e.g. "Drama (12)".
 			GenreName=CurrentGenre.GenreName;
 			
-			FirePropertyChanged("GenreName");
+			Application.DeferredInvoke(delegate { FirePropertyChanged("GenreName"); }, null);
 
             if (SearchMode != "")
             {
@@ -640,7 +651,7 @@ namespace DVDBrowser
             }
             GenreName=CurrentGenre.GenreName+" ("+CurrentGenre.DvdCount+")";
 			
-			FirePropertyChanged("GenreName");
+			Application.DeferredInvoke(delegate { FirePropertyChanged("GenreName"); }, null);
 			
         }
         public void Endthread_BuildReturnList(Object args)
@@ -870,6 +881,8 @@ namespace DVDBrowser
                         if (System.IO.File.Exists(strFileLibrary))
                         {
                             FileLibrary = strFileLibrary;
+                            Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Sample Vendor\DVDBrowser", "FileLibrary", FileLibrary);
+                            SettingsResult = SettingsResult + " File for Library ok";
                         }
                         else
                         {
@@ -877,10 +890,6 @@ namespace DVDBrowser
                             // "Backdrop ok" set earlier in this call.
                             SettingsResult = "Cannot read file for library " + strFileLibrary;
                         }
-                        // When the new file is missing, FileLibrary still holds its previous
-                        // value, and that value is what gets written back.
-                        Microsoft.Win32.Registry.SetValue(@"HKEY_CURRENT_USER\Software\Sample Vendor\DVDBrowser", "FileLibrary", FileLibrary);
-                        SettingsResult = SettingsResult + " File for Library ok";
                         
                 
                     }

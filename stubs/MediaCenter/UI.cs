@@ -118,6 +118,12 @@ namespace Microsoft.MediaCenter.UI
 
     public static class Application
     {
+        /// <summary>Runs method at once: the stand-in has no application thread to queue it on.</summary>
+        public static void DeferredInvoke(DeferredHandler method, object args)
+        {
+            method(args);
+        }
+
         /// <summary>Runs work, then complete, on a foreground thread.</summary>
         public static void DeferredInvokeOnWorkerThread(DeferredHandler work, DeferredHandler complete, object args)
         {

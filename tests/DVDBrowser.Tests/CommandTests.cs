@@ -124,7 +124,7 @@ namespace DVDBrowser.Tests
                 Assert.Equal(new[] { "ALL (1)", "Horror (1)" }, Library.Counts(applic));
 
                 applic.SaveSettings("", Path.Combine(library.Root, "none.txt"), "");
-                Assert.StartsWith("Cannot read file for library " + Path.Combine(library.Root, "none.txt"), applic.SettingsResult);
+                Assert.Equal("Cannot read file for library " + Path.Combine(library.Root, "none.txt"), applic.SettingsResult);
                 applic.SaveSettings("", "", Path.Combine(library.Root, "none"));
                 Assert.StartsWith("Cannot read Folder for lib Info " + Path.Combine(library.Root, "none"), applic.SettingsResult);
                 Assert.Equal(list, Setting("FileLibrary"));

@@ -37,6 +37,7 @@ namespace DVDBrowser.Tests
         [InlineData("L'Avion", "AVION")]
         [InlineData("L' Avion", "AVION")]
         [InlineData("Alien", "ALIEN")]
+        [InlineData("The", "THE")]
         public void RemoveDenominator_DropsALeadingArticle(string title, string key)
         {
             Assert.Equal(key, new Movie().RemoveDenominator(title));

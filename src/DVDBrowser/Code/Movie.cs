@@ -245,7 +245,7 @@ namespace DVDBrowser.Code
 
             string[] words = atext.ToUpper().Split(' ');
           
-            if ((words[0] == "LE") || (words[0] == "LA") || (words[0] == "LES") || (words[0] == "THE") || (words[0] == "A") || (words[0] == "L'"))
+            if ((words.Length > 1) && ((words[0] == "LE") || (words[0] == "LA") || (words[0] == "LES") || (words[0] == "THE") || (words[0] == "A") || (words[0] == "L'")))
             {
                 // Drops the article and the one space after it.
                 retval = atext.Substring(words[0].Length + 1, atext.Length - words[0].Length - 1).ToUpper();
