@@ -450,13 +450,13 @@ namespace DVDBrowser
 				strInfo="";
 				if (FileLibrary != "" && System.IO.File.Exists(FileLibrary))
 				{
-					string va;
+					string line;
 					using (System.IO.StreamReader read = new System.IO.StreamReader(FileLibrary))
 					{
-					while ((va = read.ReadLine()) != null)
+					while ((line = read.ReadLine()) != null)
 					{
 						iEtape=9;
-						strInfo=_ListMovies.AjoutRepertoireDvd(va, ser._ListGenres, true, this, ref iIndex, FolderDVDInfo);
+						strInfo=_ListMovies.AjoutRepertoireDvd(line, ser._ListGenres, true, this, ref iIndex, FolderDVDInfo);
                         if (strInfo != "")
                         {
                             MediaCenterEnvironment.Dialog(strInfo, "BDLMoviesError :"+iEtape.ToString(), new object[] { DialogButtons.Ok }, 0, true, null, dialogResult => { });
@@ -484,9 +484,9 @@ namespace DVDBrowser
 				iEtape=15;
 				TitleProcess="Refreshing Library...Sorting";
 				iEtape=16;
-                foreach (Genre val2 in ser._ListGenres)
+                foreach (Genre aGenre in ser._ListGenres)
 				{
-					val2.ListMovies.Sort();
+					aGenre.ListMovies.Sort();
 				}
 				TitleProcess="";
             }
@@ -523,20 +523,20 @@ namespace DVDBrowser
 			
             // Cache path, e.g. C:\Temp\DVDBrowserData.dat once ".dat" is added by the read and
             // write methods.
-            string strPatch = System.Environment.GetEnvironmentVariable("TEMP") + "\\DVDBrowserData";
+            string strCachePath = System.Environment.GetEnvironmentVariable("TEMP") + "\\DVDBrowserData";
 			
-            if (System.IO.File.Exists(strPatch + ".dat"))
+            if (System.IO.File.Exists(strCachePath + ".dat"))
             {
-                if (!ReadSerializedData(strPatch))
+                if (!ReadSerializedData(strCachePath))
                 {
                     BuildDvdLibrary();
-                    SerializeData(strPatch);
+                    SerializeData(strCachePath);
                 }
             }
             else
             {
                 BuildDvdLibrary();
-                SerializeData(strPatch);
+                SerializeData(strCachePath);
 
 
             }
@@ -936,7 +936,7 @@ namespace DVDBrowser
         }
         public void PlayMovie(Movie MovieObj)
         {
-            int itatt = 0;
+            int iEtape = 0;
             String st="";
 
             MediaType aMedia;
@@ -948,35 +948,35 @@ namespace DVDBrowser
             try
             {
                 mediaitem = "";
-                // itatt records the last step reached and is written to PMError.txt under
+                // iEtape records the last step reached and is written to PMError.txt under
                 // %TEMP%\DVDBrowser when playback throws.
-                itatt = 1;
+                iEtape = 1;
                 // Both layouts count as a disc: a VIDEO_TS subfolder, or the IFO placed directly
                 // in the movie folder.
                 if (System.IO.File.Exists(MovieObj.folder + "\\VIDEO_TS\\VIDEO_TS.IFO") | File.Exists(MovieObj.folder + "\\VIDEO_TS.IFO"))
                 {
-                    itatt=2;
+                    iEtape=2;
                     aMedia=MediaType.DvdVideo;
-                    itatt=3;
+                    iEtape=3;
                     mediaitem = "DVD://" + MovieObj.folder;
 
                 }
                 else
                 {
-                    itatt=4;
+                    iEtape=4;
                     aMedia=MediaType.Video;
                     dirinfo = new DirectoryInfo(MovieObj.folder);
-                    itatt=5;
+                    iEtape=5;
                     allfile = dirinfo.GetFiles("*.*", SearchOption.TopDirectoryOnly);
-                    itatt=6;
+                    iEtape=6;
                     // Takes the first file that DetectMedia accepts, in the order GetFiles returns
                     // them. If none is found, mediaitem stays "".
                     foreach (FileInfo fs in allfile)
                     {
-                        itatt=7;
+                        iEtape=7;
                         if (DetectMedia.IsMediaFile(fs.Name))
                         {
-                            itatt=8;
+                            iEtape=8;
                             mediaitem = MovieObj.folder + "\\" + fs.Name;
 
                             break;
@@ -985,29 +985,29 @@ namespace DVDBrowser
 
                 }
 
-                itatt=9;
+                iEtape=9;
                 if (session != null)
                 {
-                    itatt=10;
+                    iEtape=10;
                     st=Conversion.RemoveDiacritics(mediaitem);
                     Thread.Sleep(100);
                     MediaCenterEnvironment.PlayMedia(aMedia, st, false);
 					Thread.Sleep(200);
                     
                 
-                    itatt=11;
+                    iEtape=11;
                     if (MediaCenterEnvironment.MediaExperience != null)
                     {
                         MediaCenterEnvironment.MediaExperience.GoToFullScreen();
 					    
                     }
-                    itatt=12;
+                    iEtape=12;
                 }
 
             }
             catch (System.Exception e)
             {
-                string content ="PMError @ "+st+" \n> "+itatt.ToString()+"\n> "+ e.Message;
+                string content ="PMError @ "+st+" \n> "+iEtape.ToString()+"\n> "+ e.Message;
                 string savePath = System.Environment.GetEnvironmentVariable("TEMP") + "\\DVDBrowser";
                 FileUtil.SaveStringToFile(content, savePath + "\\PMError.txt");
 
@@ -1074,10 +1074,10 @@ namespace DVDBrowser
 
             // Deleting the cache forces thread_PrepareLibrary to rebuild from the media folders
             // and list file instead of reloading it.
-            string strPatch = System.Environment.GetEnvironmentVariable("TEMP") + "\\DVDBrowserData";
-            if (File.Exists(strPatch + ".dat"))
+            string strCachePath = System.Environment.GetEnvironmentVariable("TEMP") + "\\DVDBrowserData";
+            if (File.Exists(strCachePath + ".dat"))
             {
-                File.Delete(strPatch + ".dat");
+                File.Delete(strCachePath + ".dat");
             }
             // Cleared before the worker starts, so the bindings notified below show empty lists
             // until Endthread_PrepareLibrary fires again.
