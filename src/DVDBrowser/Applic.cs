@@ -187,14 +187,13 @@ namespace DVDBrowser
         /// <summary>
         /// Each read wraps the current static genre list in a new ListDataSet.
         /// </summary>
-        public ListDataSet ListGenre { get { ListDataSet theDataSet = new ListDataSet(ser._ListGenres); return theDataSet; } }
+        public ListDataSet ListGenre { get { return new ListDataSet(ser._ListGenres); } }
 
         public ListDataSet ListResult
         {
             get
             {
-                ListDataSet theDataSet = new ListDataSet(_ListResult);
-                return theDataSet; ;
+                return new ListDataSet(_ListResult);
             }
         }
         public string BackdropFolder
@@ -669,7 +668,7 @@ namespace DVDBrowser
 									
             // Reference comparison against the two internal genres. Any other genre leaves search
             // mode, so the worker returns that genre's own list.
-            if ((object)aGenre != (object)_GenreSearch && (object)aGenre != (object)_GenreWatch)
+            if (aGenre != _GenreSearch && aGenre != _GenreWatch)
             {
                 SearchMode = "";
             }
@@ -843,7 +842,7 @@ namespace DVDBrowser
             
             // Only a non-empty value without an extension is taken as the backdrop folder.
             // "D:\Backdrops" becomes "D:\Backdrops\" below.
-            if (strBackdrop != "" && (!((System.IO.Path.GetExtension(strBackdrop) != ""))))
+            if (strBackdrop != "" && System.IO.Path.GetExtension(strBackdrop) == "")
             {
                 //Test if it's a path
                 if (!strBackdrop.EndsWith("\\"))
@@ -1050,15 +1049,13 @@ namespace DVDBrowser
 		public string CurrentVersion
 		{
 			get {
-					Assembly aCodeBase =System.Reflection.Assembly.GetExecutingAssembly();
-					string st2;
-					st2=aCodeBase.FullName;
+					string stVersion = Assembly.GetExecutingAssembly().FullName;
 					// FullName reads "DVDBrowser, Version=a.b.c.d, Culture=...". The +8 skips
 					// "Version=", and the next comma ends the number, giving "DVDBrowser a.b.c.d".
-					st2=st2.Substring(st2.IndexOf("Version=",0)+8);
-					st2=st2.Substring(0,st2.IndexOf(",",0));	
+					stVersion=stVersion.Substring(stVersion.IndexOf("Version=",0)+8);
+					stVersion=stVersion.Substring(0,stVersion.IndexOf(",",0));	
 					
-					return "DVDBrowser "+st2;
+					return "DVDBrowser "+stVersion;
 				}
 		}
 		
