@@ -212,8 +212,7 @@ namespace DVDBrowser.Code
 
         public Genres()
         {
-            List<Genre> _Genres = new List<Genre>();
-            this._Genres = _Genres;                        
+            this._Genres = new List<Genre>();
         }
 
         public List<Genre> Genre
@@ -321,13 +320,13 @@ namespace DVDBrowser.Code
             if (!topdir.Exists) return;            
                                     
             aApplic.TitleProcess = "Refreshing Library...Backdrop";
-            FileInfo[] dvdTitles;
+            FileInfo[] allFiles;
             string curfile = "";
             int ctrgenre = 0;
             bool isFound = false;                       
 
-            dvdTitles = topdir.GetFiles("*.*", SearchOption.TopDirectoryOnly);
-            foreach (FileInfo aFile in dvdTitles)
+            allFiles = topdir.GetFiles("*.*", SearchOption.TopDirectoryOnly);
+            foreach (FileInfo aFile in allFiles)
             {
                 curfile = aFile.FullName;
                 if (DetectMedia.IsImageFile(curfile))
@@ -396,9 +395,9 @@ namespace DVDBrowser.Code
             string curgenre;
             Genre curitem = null;
 
-            foreach (string genreactor in genre)
+            foreach (string genrename in genre)
             {
-                curgenre = genreactor.Trim();
+                curgenre = genrename.Trim();
                 curfind = FindGenreByName(curgenre);
                 
                 if (curfind == -1)

@@ -43,8 +43,7 @@ namespace DVDBrowser.Code
         /// </summary>
         public Movie()
         {
-            List<string> List = new List<string>();            
-            _ListImages = List;
+            _ListImages = new List<string>();
         }
 
         #region properties
@@ -331,23 +330,23 @@ namespace DVDBrowser.Code
         /// </summary>
         public string GetListImagesAt(string AFolder, string sub,ref string CoverImg,ref string BackdropImg)
         {
-            string curdv = "";
+            string separator = "";
             int xstep = 0;
             string curfile = "";
 
             // The separator is added only for a subfolder, so top-level names are stored bare.
-            if (sub !="") curdv = "\\";
+            if (sub !="") separator = "\\";
             xstep = 1;
             try
             {
-                DirectoryInfo topdir = new DirectoryInfo(AFolder + curdv + sub);
+                DirectoryInfo topdir = new DirectoryInfo(AFolder + separator + sub);
                 xstep = 2;
-                FileInfo[] dvdTitles;
-                dvdTitles = topdir.GetFiles("*.*", SearchOption.TopDirectoryOnly);
+                FileInfo[] allFiles;
+                allFiles = topdir.GetFiles("*.*", SearchOption.TopDirectoryOnly);
 
                 xstep = 3;
                 
-                foreach (FileInfo aFile in dvdTitles)
+                foreach (FileInfo aFile in allFiles)
                 {
                     curfile = aFile.FullName;
                     xstep = 4;
@@ -360,17 +359,17 @@ namespace DVDBrowser.Code
                         // folder.jpg is used as the title image.
                         if (Path.GetFileNameWithoutExtension(aFile.Name).ToUpper() == "COVER")
                         {
-                            CoverImg = sub + curdv + Path.GetFileName(aFile.Name);
+                            CoverImg = sub + separator + Path.GetFileName(aFile.Name);
                         }
                         else if (Path.GetFileName(aFile.Name).ToUpper().StartsWith("BACKDROP"))
                         {
-                            BackdropImg = sub + curdv + Path.GetFileName(aFile.Name);
+                            BackdropImg = sub + separator + Path.GetFileName(aFile.Name);
                         }
                         else
                         {
                            if (Path.GetFileNameWithoutExtension(aFile.Name).ToUpper() != "FOLDER") 
                            {
-                              ListImages.Add(sub + curdv + Path.GetFileName(aFile.Name)); 
+                              ListImages.Add(sub + separator + Path.GetFileName(aFile.Name)); 
                            }
                         }
                         xstep = 6;
@@ -382,9 +381,9 @@ namespace DVDBrowser.Code
             
             catch(Exception ex)
             {
-                string msg = "ADErrorListImg @ " + AFolder + curdv + sub + " \n> " + curfile + "\n> " + xstep.ToString() + "\n> " + ex.Message;
-                string fname = Environment.GetEnvironmentVariable("TEMP") + @"\DVDBrowser";
-                ALibrary.Code.FileUtil.SaveStringToFile(msg, fname + "\\DADErrorListImg.txt");
+                string msg = "ADErrorListImg @ " + AFolder + separator + sub + " \n> " + curfile + "\n> " + xstep.ToString() + "\n> " + ex.Message;
+                string savePath = Environment.GetEnvironmentVariable("TEMP") + @"\DVDBrowser";
+                ALibrary.Code.FileUtil.SaveStringToFile(msg, savePath + "\\DADErrorListImg.txt");
                 return msg;    
 
             }          
@@ -480,8 +479,7 @@ namespace DVDBrowser.Code
         private List<Movie> _Movies;
         public Movies()
         {
-            List<Movie> _Movies = new List<Movie>();
-            this._Movies = _Movies;
+            this._Movies = new List<Movie>();
         }
 
         public List<Movie> Movie
@@ -661,8 +659,8 @@ namespace DVDBrowser.Code
                     else
                     {
                         string msg = "ADError @ " + AFolder + " \n> CurFile=" + curfilename + "\n> CurId=" + curdvdid + "\n> " + xstep.ToString() + "\n> invalid dvdid";
-                        string fname = Environment.GetEnvironmentVariable("TEMP") + @"\DVDBrowser";
-                        ALibrary.Code.FileUtil.SaveStringToFile(msg, fname + "\\DADError.txt");
+                        string savePath = Environment.GetEnvironmentVariable("TEMP") + @"\DVDBrowser";
+                        ALibrary.Code.FileUtil.SaveStringToFile(msg, savePath + "\\DADError.txt");
                         aApplic.TitleProcess = "Error with " + curfilename;
                     }
                 }
@@ -671,8 +669,8 @@ namespace DVDBrowser.Code
             catch (Exception ex)               
             {               
                 string msg = "ADError @ " + AFolder + " \n> CurFile=" + curfilename + "\n> CurId=" + curdvdid + "\n> " + xstep.ToString() + "\n> " + ex.Message;
-                string fname = Environment.GetEnvironmentVariable("TEMP") + @"\DVDBrowser";
-                ALibrary.Code.FileUtil.SaveStringToFile(msg, fname + "\\DADError.txt");
+                string savePath = Environment.GetEnvironmentVariable("TEMP") + @"\DVDBrowser";
+                ALibrary.Code.FileUtil.SaveStringToFile(msg, savePath + "\\DADError.txt");
                 return msg;    
                        
             }
