@@ -211,7 +211,7 @@ namespace DVDBrowser.Code
         private int _Curmode;
 
         /// <summary>
-        /// Switch mode of the image browser .Mode 0 : Adjust image to window height Mose 1 : Adjust image to window width Mode 2 : Adjust image to original image size.
+        /// Switch mode of the image browser .Mode 0 : Adjust image to window height Mode 1 : Adjust image to window width Mode 2 : Adjust image to original image size.
         /// </summary>
         public void ChangeMode(bool IsWideScreen)
         {
@@ -230,9 +230,9 @@ namespace DVDBrowser.Code
                 _Curmode = 2;
             }
 
-            // An image at least 768 pixels tall skips mode 1 and moves straight from mode 0 to
-            // mode 2.
-            if (_Curmode == 0 & _ImgHeight >= 768)
+            // An image at least as tall as mode 1's height (768 pixels) skips mode 1 and moves
+            // straight from mode 0 to mode 2.
+            if (_Curmode == 0 & _ImgHeight >= _SizeHeight.Height)
             {
                 _Curmode = 1;
             }
@@ -250,7 +250,7 @@ namespace DVDBrowser.Code
             {
                 _SizeWidth.Width = 1023;
             }
-            else if (_Ratio < (decimal)1.7)
+            else if (_Ratio < 1.7m)
             {
                 _SizeWidth.Width = 1228;
             }
