@@ -38,19 +38,19 @@ namespace ALibrary.Code
        /// </summary>
        public static string GetFileSizeText(long aBytes)
         {
-            decimal num2 = Convert.ToDecimal(aBytes);            
-            decimal retnum = num2 / 1024 / 1024/ 1024;
+            decimal totalBytes = Convert.ToDecimal(aBytes);            
+            decimal retnum = totalBytes / 1024 / 1024/ 1024;
             string retstr = "GB";
 
             if (Math.Truncate(retnum)  == 0) {
-               retnum = num2 / 1024 / 1024;
+               retnum = totalBytes / 1024 / 1024;
                retstr = "MB";
             }
 
 
             if (Math.Truncate(retnum) == 0)
             {
-                retnum = num2 / 1024;                
+                retnum = totalBytes / 1024;                
                 retstr = "KB";
             }                
 

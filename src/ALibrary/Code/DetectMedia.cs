@@ -17,7 +17,7 @@ namespace ALibrary.Code
                                                     ".ASF",".MPEG",".ASX",".WTV",".TS"};
         private static string[] ImageExtensions = {".JPG", ".BMP", ".PNG", ".GIF", ".EMF", ".TIFF", ".WMF"};        
         private static string[] ShortcutExtensions = { ".LNK" };
-        private static string[] PLayListExtensions = { ".ASX" };
+        private static string[] PlayListExtensions = { ".ASX" };
 
         public static bool IsMediaFile(string path)
         {
@@ -37,7 +37,7 @@ namespace ALibrary.Code
 
         public static bool IsPlayList(string path)
         {
-            return -1 != Array.IndexOf(PLayListExtensions, Path.GetExtension(path).ToUpperInvariant());
+            return -1 != Array.IndexOf(PlayListExtensions, Path.GetExtension(path).ToUpperInvariant());
         }
     }
 }
